@@ -66,6 +66,18 @@ public class PugliaMiniaturaSystem : MonoBehaviour {
                 _viewportWidth = crt.sizeDelta.x;
             }
         }
+        // Registration data and prizes saved by earlier runs are read back.
+        DataModel.USER_NOME = PlayerPrefs.GetString(DataModel.LOCAL_KEY_NOME, string.Empty);
+        DataModel.USER_COGNOME = PlayerPrefs.GetString(DataModel.LOCAL_KEY_COGNOME, string.Empty);
+        DataModel.USER_CAP_NAZIONE = PlayerPrefs.GetString(DataModel.LOCAL_KEY_CAP_NAZIONE, string.Empty);
+        DataModel.USER_SESSO = PlayerPrefs.GetString(DataModel.LOCAL_KEY_SESSO, string.Empty);
+        DataModel.USER_EMAIL = PlayerPrefs.GetString(DataModel.LOCAL_KEY_EMAIL, string.Empty);
+        DataModel.USER_CELLULARE = PlayerPrefs.GetString(DataModel.LOCAL_KEY_CELLULARE, string.Empty);
+        DataModel.PREMI_VINTI = PlayerPrefs.GetString(DataModel.LOCAL_PREMI, string.Empty);
+        JSONNode premi = JSON.Parse(DataModel.PREMI_VINTI);
+        if (premiVintiMenuItem != null && premi != null && premi["premi"].AsArray != null && premi["premi"].AsArray.Count > 0) {
+            premiVintiMenuItem.SetActive(true);
+        }
     }
 
     /// <summary>
