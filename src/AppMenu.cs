@@ -142,6 +142,10 @@ public class AppMenu : MonoBehaviour
 	}
 
 	private void InterruptPanGesture() {
+		// A pan that had started froze the scroll views; a swipe ends it, so they are released.
+		if (_isPanStarted) {
+			SetEnableScrollableSections (true);
+		}
 		_isPanStarted = false;
 		_panMovement = 0f;
 	}

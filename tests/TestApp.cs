@@ -4,7 +4,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
+using System.Reflection;
 using SmartLocalization;
 using UnityEngine;
 using UnityEngine.UI;
@@ -14,11 +16,20 @@ using Xunit;
 
 public static class TestApp
 {
+	private static readonly FieldInfo[] _dataModelFields = typeof (DataModel).GetFields (BindingFlags.Public | BindingFlags.Static);
+	private static object[] _initialState;
+
 	/// <summary>A new run of the app on the data folder (a new one when null), in the given language.</summary>
 	public static AppScene Start (string dataPath = null, string language = "en", bool playIntro = true)
 	{
 		EngineHost.Reset ();
-		typeof (DataModel).TypeInitializer.Invoke (null, null);
+		if (_initialState == null) {
+			_initialState = _dataModelFields.Select (f => f.GetValue (null)).ToArray ();
+		}
+		for (int i = 0; i < _dataModelFields.Length; i++) {
+			object value = _initialState[i];
+			_dataModelFields[i].SetValue (null, value is Array ? ((Array)value).Clone () : value);
+		}
 		EngineHost.SetDataPath (dataPath ?? NewDataPath ());
 		EngineHost.SetPlatform (RuntimePlatform.Android);
 		LanguageManager.Instance.ChangeLanguage (language);
