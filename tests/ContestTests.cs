@@ -164,6 +164,10 @@ public class ContestTests
 		Do ("lose ImageTarget 3");
 		Assert.False (Shown ("Monumenti(Clone)"));
 		Assert.True (Shown ("Step 2"));
+		Find ("AR Camera").transform.position = new Vector3 (6, 0, 17);
+		Do ("track ImageTarget 2");
+		Do ("track ImageTarget 3");
+		Assert.True (Shown ("ImageTarget 3/Monumenti(Clone)"));
 	}
 
 	/// <summary>Job 10: the photo is saved and shown with a fading caption, play stays hidden; shoot again; back to page 1.</summary>
