@@ -19,7 +19,10 @@ public static class TestApp
 	private static readonly FieldInfo[] _dataModelFields = typeof (DataModel).GetFields (BindingFlags.Public | BindingFlags.Static);
 	private static object[] _initialState;
 
-	/// <summary>A new run of the app on the data folder (a new one when null), in the given language.</summary>
+	/// <summary>
+	/// A new run of the app on the data folder (a new one when null), in the given language; the
+	/// service address is a closed loopback port until a ContestService is used.
+	/// </summary>
 	public static AppScene Start (string dataPath = null, string language = "en", bool playIntro = true)
 	{
 		EngineHost.Reset ();
@@ -30,6 +33,7 @@ public static class TestApp
 			object value = _initialState[i];
 			_dataModelFields[i].SetValue (null, value is Array ? ((Array)value).Clone () : value);
 		}
+		DataModel.SERVICES_URL = "http://127.0.0.1:9/api/";
 		EngineHost.SetDataPath (dataPath ?? NewDataPath ());
 		EngineHost.SetPlatform (RuntimePlatform.Android);
 		LanguageManager.Instance.ChangeLanguage (language);
