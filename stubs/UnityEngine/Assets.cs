@@ -34,9 +34,7 @@ namespace UnityEngine
 		public int height { get; private set; }
 
 		/// <summary>Pixels row by row from the bottom, as Unity stores them.</summary>
-		public Color GetPixel (int x, int y) { return _pixels[y * width + x]; }
 		public void SetPixel (int x, int y, Color c) { _pixels[y * width + x] = c; }
-		public Color32[] GetPixels32 () { return (Color32[])_pixels.Clone (); }
 		public void Apply () { }
 
 		public byte[] EncodeToPNG ()

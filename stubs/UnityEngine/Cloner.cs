@@ -38,7 +38,6 @@ namespace UnityEngine
 		{
 			GameObject go = new GameObject (source.name, source.transform is RectTransform);
 			go.tag = source.tag;
-			go.layer = source.layer;
 			if (!source.activeSelf) {
 				go.SetActive (false);
 			}

@@ -277,21 +277,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal static void StopCoroutine (Coroutine c)
-		{
-			if (c != null) {
-				c.done = true;
-				_coroutines.Remove (c);
-			}
-		}
-
-		internal static void StopAllCoroutines (MonoBehaviour owner)
-		{
-			foreach (Coroutine c in _coroutines.Where (x => x.owner == owner).ToArray ()) {
-				StopCoroutine (c);
-			}
-		}
-
 		private static void RunCoroutines (bool endOfFrame)
 		{
 			foreach (Coroutine c in _coroutines.ToArray ()) {
@@ -344,8 +329,6 @@ namespace UnityEngine
 		public static float time { get; internal set; }
 		public static int frameCount { get; internal set; }
 		public static float deltaTime { get { return EngineHost.FrameTime; } }
-		public static float unscaledDeltaTime { get { return EngineHost.FrameTime; } }
-		public static float realtimeSinceStartup { get { return time; } }
 	}
 
 	public enum KeyCode
@@ -363,7 +346,6 @@ namespace UnityEngine
 		internal static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode> ();
 
 		public static Vector3 mousePosition { get; internal set; }
-		public static int touchCount { get { return 0; } }
 
 		public static bool GetMouseButtonDown (int button) { return button == 0 && _down; }
 		public static bool GetMouseButtonUp (int button) { return button == 0 && _up; }
@@ -405,7 +387,6 @@ namespace UnityEngine
 	{
 		public static RuntimePlatform platform { get { return EngineHost.platform; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
 		public static string persistentDataPath { get { return EngineHost.dataPath; } }
 
 		/// <summary>There is no browser: the URL is printed and kept for the host.</summary>

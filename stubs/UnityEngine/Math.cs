@@ -24,7 +24,6 @@ namespace UnityEngine
 		public static implicit operator Vector3 (Vector2 v) { return new Vector3 (v.x, v.y, 0); }
 		public static implicit operator Vector2 (Vector3 v) { return new Vector2 (v.x, v.y); }
 		public static Vector2 Scale (Vector2 a, Vector2 b) { return new Vector2 (a.x * b.x, a.y * b.y); }
-		public static Vector2 Lerp (Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01 (t); return a + (b - a) * t; }
 
 		public override bool Equals (object o) { return o is Vector2 && this == (Vector2)o; }
 		public override int GetHashCode () { return x.GetHashCode () ^ (y.GetHashCode () << 2); }
@@ -36,7 +35,6 @@ namespace UnityEngine
 		public float x, y, z;
 
 		public Vector3 (float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-		public Vector3 (float x, float y) { this.x = x; this.y = y; this.z = 0; }
 
 		public static Vector3 zero { get { return new Vector3 (0, 0, 0); } }
 		public static Vector3 one { get { return new Vector3 (1, 1, 1); } }
@@ -55,8 +53,6 @@ namespace UnityEngine
 		public static bool operator == (Vector3 a, Vector3 b) { return (a - b).magnitude < 1e-5f; }
 		public static bool operator != (Vector3 a, Vector3 b) { return !(a == b); }
 		public static Vector3 Scale (Vector3 a, Vector3 b) { return new Vector3 (a.x * b.x, a.y * b.y, a.z * b.z); }
-		public static float Dot (Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
-		public static float Distance (Vector3 a, Vector3 b) { return (a - b).magnitude; }
 
 		public override bool Equals (object o) { return o is Vector3 && this == (Vector3)o; }
 		public override int GetHashCode () { return x.GetHashCode () ^ (y.GetHashCode () << 2) ^ (z.GetHashCode () >> 2); }
@@ -159,42 +155,14 @@ namespace UnityEngine
 		public Vector2 position { get { return new Vector2 (x, y); } }
 		public Vector2 size { get { return new Vector2 (width, height); } }
 		public Vector2 min { get { return new Vector2 (x, y); } }
-		public Vector2 max { get { return new Vector2 (x + width, y + height); } }
-		public float xMin { get { return x; } }
-		public float yMin { get { return y; } }
-		public float xMax { get { return x + width; } }
-		public float yMax { get { return y + height; } }
-		public bool Contains (Vector2 p) { return p.x >= x && p.x < x + width && p.y >= y && p.y < y + height; }
 		public override string ToString () { return string.Format (System.Globalization.CultureInfo.InvariantCulture, "(x:{0:0.##}, y:{1:0.##}, width:{2:0.##}, height:{3:0.##})", x, y, width, height); }
 	}
 
 	public static class Mathf
 	{
-		public const float PI = (float)Math.PI;
-		public const float Deg2Rad = PI / 180f;
-		public const float Rad2Deg = 180f / PI;
-
 		public static float Abs (float f) { return Math.Abs (f); }
-		public static int Abs (int i) { return Math.Abs (i); }
-		public static float Min (float a, float b) { return a < b ? a : b; }
-		public static float Max (float a, float b) { return a > b ? a : b; }
-		public static int Min (int a, int b) { return a < b ? a : b; }
-		public static int Max (int a, int b) { return a > b ? a : b; }
 		public static float Clamp (float v, float min, float max) { return v < min ? min : (v > max ? max : v); }
-		public static int Clamp (int v, int min, int max) { return v < min ? min : (v > max ? max : v); }
 		public static float Clamp01 (float v) { return Clamp (v, 0f, 1f); }
-		public static float Lerp (float a, float b, float t) { return a + (b - a) * Clamp01 (t); }
-		public static float LerpUnclamped (float a, float b, float t) { return a + (b - a) * t; }
-		public static float Sqrt (float f) { return (float)Math.Sqrt (f); }
-		public static float Sin (float f) { return (float)Math.Sin (f); }
-		public static float Cos (float f) { return (float)Math.Cos (f); }
-		public static float Tan (float f) { return (float)Math.Tan (f); }
-		public static float Atan2 (float y, float x) { return (float)Math.Atan2 (y, x); }
-		public static float Pow (float f, float p) { return (float)Math.Pow (f, p); }
 		public static float Round (float f) { return (float)Math.Round (f); }
-		public static int RoundToInt (float f) { return (int)Math.Round (f); }
-		public static int FloorToInt (float f) { return (int)Math.Floor (f); }
-		public static float Sign (float f) { return f >= 0f ? 1f : -1f; }
-		public static bool Approximately (float a, float b) { return Math.Abs (a - b) < 1e-5f * Math.Max (1f, Math.Max (Math.Abs (a), Math.Abs (b))); }
 	}
 }

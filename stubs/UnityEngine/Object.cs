@@ -19,8 +19,6 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static void Log (object message) { Console.Error.WriteLine (message); }
-		public static void LogWarning (object message) { Console.Error.WriteLine ("Warning: " + message); }
 		public static void LogError (object message) { Console.Error.WriteLine ("Error: " + message); }
 	}
 
@@ -32,8 +30,6 @@ namespace UnityEngine
 		[SerializeField] private string _name = string.Empty;
 
 		public virtual string name { get { return _name; } set { _name = value; } }
-
-		public int GetInstanceID () { return instanceId; }
 
 		private static bool IsNull (Object o) { return ReferenceEquals (o, null) || o.destroyed; }
 
@@ -58,15 +54,6 @@ namespace UnityEngine
 				EngineHost.ScheduleDestroy (obj);
 			}
 		}
-
-		public static void DestroyImmediate (Object obj)
-		{
-			if (!IsNull (obj)) {
-				EngineHost.DestroyNow (obj);
-			}
-		}
-
-		public static void DontDestroyOnLoad (Object obj) { }
 
 		public static T Instantiate<T> (T original) where T : Object { return (T)Cloner.Clone (original, null, null); }
 		public static Object Instantiate (Object original) { return Cloner.Clone (original, null, null); }
@@ -137,7 +124,6 @@ namespace UnityEngine
 		public bool activeSelf { get { return _activeSelf; } }
 		public bool activeInHierarchy { get { return activeInHierarchyCached && !destroyed; } }
 		public string tag { get { return _tag; } set { _tag = value; } }
-		public int layer { get; set; }
 
 		public bool CompareTag (string t) { return _tag == t; }
 
@@ -192,8 +178,6 @@ namespace UnityEngine
 		public T GetComponent<T> () { return components.OfType<T> ().FirstOrDefault (); }
 		public Component GetComponent (Type type) { return components.FirstOrDefault (c => type.IsInstanceOfType (c)); }
 		public T[] GetComponents<T> () { return components.OfType<T> ().ToArray (); }
-		public T GetComponentInChildren<T> () { return GetComponentsInChildren<T> (false).FirstOrDefault (); }
-		public T GetComponentInChildren<T> (bool includeInactive) { return GetComponentsInChildren<T> (includeInactive).FirstOrDefault (); }
 
 		public T[] GetComponentsInChildren<T> (bool includeInactive = false)
 		{
@@ -214,11 +198,6 @@ namespace UnityEngine
 				return null;
 			}
 			return Scene.AllObjects ().FirstOrDefault (g => g.name == name && g.activeInHierarchy);
-		}
-
-		public static GameObject FindWithTag (string tag)
-		{
-			return Scene.AllObjects ().FirstOrDefault (g => g.tag == tag && g.activeInHierarchy);
 		}
 
 		public void SendMessage (string methodName) { SendMessage (methodName, null, SendMessageOptions.RequireReceiver); }
@@ -263,7 +242,6 @@ namespace UnityEngine
 		public T GetComponent<T> () { return gameObjectRef.GetComponent<T> (); }
 		public Component GetComponent (Type type) { return gameObjectRef.GetComponent (type); }
 		public T[] GetComponents<T> () { return gameObjectRef.GetComponents<T> (); }
-		public T GetComponentInChildren<T> () { return gameObjectRef.GetComponentInChildren<T> (); }
 		public T[] GetComponentsInChildren<T> (bool includeInactive = false) { return gameObjectRef.GetComponentsInChildren<T> (includeInactive); }
 		public bool CompareTag (string t) { return gameObjectRef.CompareTag (t); }
 		public void SendMessage (string methodName) { gameObjectRef.SendMessage (methodName); }
@@ -297,8 +275,6 @@ namespace UnityEngine
 		internal bool onEnableCalled;
 
 		public Coroutine StartCoroutine (IEnumerator routine) { return EngineHost.StartCoroutine (this, routine); }
-		public void StopCoroutine (Coroutine routine) { EngineHost.StopCoroutine (routine); }
-		public void StopAllCoroutines () { EngineHost.StopAllCoroutines (this); }
 	}
 
 	public class YieldInstruction { }

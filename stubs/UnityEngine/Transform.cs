@@ -18,7 +18,6 @@ namespace UnityEngine
 		public virtual Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
 		public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; } }
 		public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
-		public Vector3 localEulerAngles { set { _localRotation = Quaternion.Euler (value); } }
 
 		public Vector3 position
 		{
@@ -33,7 +32,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 lossyScale { get { return parentRef == null ? _localScale : Vector3.Scale (parentRef.lossyScale, _localScale); } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public Vector3 TransformPoint (Vector3 p)
 		{
@@ -48,11 +46,8 @@ namespace UnityEngine
 			return new Vector3 (r.x / _localScale.x, r.y / _localScale.y, r.z / _localScale.z);
 		}
 
-		public Vector3 InverseTransformDirection (Vector3 d) { return Quaternion.Inverse (rotation) * d; }
-
 		/// <summary>Setting the parent keeps the world position, as Unity does.</summary>
 		public Transform parent { get { return parentRef; } set { SetParent (value, true); } }
-		public Transform root { get { return parentRef == null ? this : parentRef.root; } }
 		public int childCount { get { return children.Count; } }
 
 		public void SetParent (Transform p) { SetParent (p, true); }
@@ -83,26 +78,6 @@ namespace UnityEngine
 		}
 
 		public Transform GetChild (int index) { return children[index]; }
-		public int GetSiblingIndex () { return parentRef == null ? Scene.roots.IndexOf (gameObject) : parentRef.children.IndexOf (this); }
-
-		public void SetAsLastSibling ()
-		{
-			if (parentRef != null) {
-				parentRef.children.Remove (this);
-				parentRef.children.Add (this);
-			}
-		}
-
-		public bool IsChildOf (Transform p)
-		{
-			for (Transform t = this; t != null; t = t.parentRef) {
-				if (t == p) {
-					return true;
-				}
-			}
-			return false;
-		}
-
 		/// <summary>Direct children by name, inactive ones too; a path ("A/B") walks down.</summary>
 		public Transform Find (string name)
 		{

@@ -58,11 +58,6 @@ namespace UnityEngine.EventSystems
 		void OnBeginDrag (PointerEventData eventData);
 	}
 
-	public interface IPointerClickHandler : IEventSystemHandler
-	{
-		void OnPointerClick (PointerEventData eventData);
-	}
-
 	public class EventSystem : UIBehaviour
 	{
 		public static EventSystem current { get; set; }
@@ -101,16 +96,14 @@ namespace UnityEngine.UI
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }
 	}
 
-	public class MaskableGraphic : Graphic { }
-
-	public class Image : MaskableGraphic
+	public class Image : Graphic
 	{
 		[SerializeField] private Sprite _sprite;
 
 		public Sprite sprite { get { return _sprite; } set { _sprite = value; } }
 	}
 
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		[SerializeField] private string _text = string.Empty;
 
@@ -123,8 +116,6 @@ namespace UnityEngine.UI
 
 		public bool interactable = true;
 
-		public static Selectable currentSelected { get { return _selected; } }
-
 		internal static void ClearSelection () { _selected = null; }
 
 		public bool IsInteractable () { return interactable; }
@@ -132,7 +123,7 @@ namespace UnityEngine.UI
 		public virtual void Select () { _selected = this; }
 	}
 
-	public class Button : Selectable, IPointerClickHandler
+	public class Button : Selectable
 	{
 		public class ButtonClickedEvent : UnityEvent { }
 
@@ -149,7 +140,7 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Toggle : Selectable, IPointerClickHandler
+	public class Toggle : Selectable
 	{
 		public class ToggleEvent : UnityEvent<bool> { }
 

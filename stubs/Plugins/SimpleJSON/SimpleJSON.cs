@@ -53,14 +53,6 @@ namespace SimpleJSON
 		public float AsFloat { get { return (float)AsDouble (); } }
 		public JSONArray AsArray { get { return this as JSONArray; } }
 
-		public bool AsBool
-		{
-			get {
-				bool b;
-				return Value != null && (bool.TryParse (Value, out b) ? b : AsDouble () != 0);
-			}
-		}
-
 		private double AsDouble ()
 		{
 			double d;

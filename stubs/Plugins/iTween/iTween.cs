@@ -74,14 +74,8 @@ public class iTween : MonoBehaviour
 	private static Func<float, float> Easing (string name)
 	{
 		switch (name.Trim ().ToLowerInvariant ()) {
-		case "linear":
-			return t => t;
-		case "easeinquad":
-			return t => t * t;
 		case "easeoutquad":
 			return t => t * (2f - t);
-		case "easeinoutquad":
-			return t => t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
 		default:
 			throw new ArgumentException ("iTween: unsupported easetype \"" + name + "\".");
 		}
