@@ -489,13 +489,15 @@ public class AppScene
 		Contest.lightMonumentiPiccoli = light;
 
 		GameObject[] targets = new GameObject[3];
+		ARCameraStop stop = Add<ARCameraStop> (TreDAR, x => x.cubes = new MeshRenderer[targets.Length]);
 		for (int i = 0; i < targets.Length; i++) {
 			targets[i] = new GameObject ("ImageTarget " + (i + 1));
 			targets[i].transform.SetParent (TreDAR.transform);
 			targets[i].transform.position = new Vector3 (3 * i, 0, 12 + 4 * i);
 			GameObject cube = new GameObject ("Cube");
 			cube.transform.SetParent (targets[i].transform, false);
-			Add<MeshRenderer> (cube).enabled = false;
+			stop.cubes[i] = Add<MeshRenderer> (cube);
+			stop.cubes[i].enabled = false;
 		}
 		GameObject reference = new GameObject ("Real Image Target");
 		reference.transform.SetParent (TreDAR.transform);
@@ -525,5 +527,18 @@ public class AppScene
 			x.prefabMonumenti = monuments;
 			x.lightMonumentiPiccoli = light;
 		});
+	}
+}
+
+/// <summary>The device's tracker when the AR camera stops (its container goes inactive): every image target is lost.</summary>
+public class ARCameraStop : MonoBehaviour
+{
+	public MeshRenderer[] cubes;
+
+	void OnDisable ()
+	{
+		foreach (MeshRenderer cube in cubes) {
+			cube.enabled = false;
+		}
 	}
 }

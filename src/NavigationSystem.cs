@@ -3370,8 +3370,9 @@ public class NavigationSystem : MonoBehaviour
 										}
 
 										// The tile in the already-built prize grid is recoloured
-										// in place, so going back shows the new state without
-										// rebuilding the grid.
+										// in place and its prize node gets the collection date, so
+										// going back and opening it again shows the new state
+										// without rebuilding the grid.
 										GameObject goItems = detailPremiSection.transform.Find("ScrollRect").Find("Content").Find("Panel").Find("Items").gameObject;
 										if(goItems != null)
 										{
@@ -3383,6 +3384,7 @@ public class NavigationSystem : MonoBehaviour
 													string idP = (string)item.premio["id"];
 													if(idP == idPremio)
 													{
+														item.premio["data_riscossione"] = strDate;
 														Image img = t.GetComponent<Image>();
 														img.color = Utility.HexToColor("d5dc21");
 														break;

@@ -170,7 +170,7 @@ public class ContestTests
 		Assert.True (Shown ("ImageTarget 3/Monumenti(Clone)"));
 	}
 
-	/// <summary>Job 10: the photo is saved and shown with a fading caption, play stays hidden; shoot again; back to page 1.</summary>
+	/// <summary>Job 10: the photo is saved and shown with a fading caption, play stays hidden; shoot again (targets lost, found again); back to page 1.</summary>
 	[Fact]
 	public void PhotoIsSavedAndShownWhileTheEndedContestHidesPlay ()
 	{
@@ -189,10 +189,11 @@ public class ContestTests
 		Assert.Equal (0, Alpha ("Didascalia"));
 		Do ("tap Scatta Ancora Button");
 		Assert.True (Shown ("Step 1"));
-		Assert.False (Shown ("Main View"));
-		Do ("lose ImageTarget 1");
+		Assert.False (Shown ("Main View") || Shown ("Monumenti(Clone)"));
 		Do ("track ImageTarget 1");
-		Do ("click 540 960");
+		Do ("click 263 960");
+		Assert.True (Shown ("Step 2") && Shown ("Monumenti grandi/Castello"));
+		Assert.False (Shown ("Monumenti grandi/Cattedrale"));
 		Find ("Scatta Button").GetComponent<Button> ().onClick.Invoke ();
 		Assert.False (Shown ("UI AR"));
 		EngineHost.Run (2);
@@ -286,7 +287,6 @@ public class ContestTests
 			Assert.False (Shown ("Gioca") || Shown ("Non Hai Vinto Panel") || Shown ("Section Title") || Shown ("Back Button"));
 			Do ("tap Box Gioca");
 			Do ("tap Apri AR Button");
-			Do ("lose ImageTarget 1");
 			Do ("track ImageTarget 1");
 			Do ("click 540 960");
 			Do ("tap Scatta Button");

@@ -106,7 +106,7 @@ public class PrizeTests
 		Assert.Equal (-1340f, Y (Panel + "Legenda"));
 	}
 
-	/// <summary>The coupon shows centre, validity, winner and code; Indietro cancels; Conferma validates it (coupon, grid, PlayerPrefs); a second validation is refused.</summary>
+	/// <summary>The coupon shows centre, validity, winner and code; Indietro cancels; Conferma validates it (coupon, grid, PlayerPrefs); opened again from the grid it shows collected.</summary>
 	[Fact]
 	public void CouponValidatesThePrizeThroughTheContestService ()
 	{
@@ -134,8 +134,8 @@ public class PrizeTests
 			Assert.False (Shown ("Coupon"));
 			Assert.Equal ("d5dc21", Hex (Cells ()[0]));
 			Do ("tap Items/Prize Item(Clone)");
-			Confirm ();
-			Assert.Equal ("This prize has already been collected.", TextOf ("Alert/Panel/Message"));
+			Assert.Equal (0.7f, Marker ().color.a, 3);
+			Assert.True (Shown ("Text State") && !Shown ("Convalida Button"));
 		}
 	}
 
