@@ -12,15 +12,10 @@ public class ContestTests
 {
 	private const string StoredPrize = "{\"premi\":[{\"id\":\"7\",\"id_punto_vendita\":5,\"codice\":\"ABCD2345\",\"data_vittoria\":\"01/07/2030 10:00:00\",\"data_scadenza\":\"31/07/2030 10:00:00\"}]}";
 
-	/// <summary>Opens the contest, takes the photo and goes behind the hidden play button.</summary>
 	private static AppScene PhotoTaken (string dataPath = null)
 	{
 		AppScene scene = Start (dataPath);
-		Do ("tap Box Gioca");
-		Do ("tap Apri AR Button");
-		Do ("track ImageTarget 1");
-		Do ("click 540 960");
-		Do ("tap Scatta Button");
+		TakePhoto ();
 		return scene;
 	}
 
@@ -285,11 +280,7 @@ public class ContestTests
 			Assert.Equal (0, ((RectTransform)Find ("Home").transform).anchoredPosition.x);
 			Assert.Equal (1, Alpha ("Home"));
 			Assert.False (Shown ("Gioca") || Shown ("Non Hai Vinto Panel") || Shown ("Section Title") || Shown ("Back Button"));
-			Do ("tap Box Gioca");
-			Do ("tap Apri AR Button");
-			Do ("track ImageTarget 1");
-			Do ("click 540 960");
-			Do ("tap Scatta Button");
+			TakePhoto ();
 			scene.Contest.OnSendPhotoToCompetition ();
 			EngineHost.Run (2);
 			Assert.True (Shown ("Page 4 (Form 2)"));

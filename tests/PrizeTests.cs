@@ -17,11 +17,7 @@ public class PrizeTests
 	{
 		AppScene scene = Start (dataPath);
 		server.Use ();
-		Do ("tap Box Gioca");
-		Do ("tap Apri AR Button");
-		Do ("track ImageTarget 1");
-		Do ("click 540 960");
-		Do ("tap Scatta Button");
+		TakePhoto ();
 		scene.Contest.OnSendPhotoToCompetition ();
 		EngineHost.Run (2);
 		Do ("type Input Nome = Mario");

@@ -51,6 +51,16 @@ public static class TestApp
 
 	public static string Do (string line) { return Actions.Run (line); }
 
+	/// <summary>Opens the contest and takes the photo of the Cattedrale; the play button's handler comes next.</summary>
+	public static void TakePhoto ()
+	{
+		Do ("tap Box Gioca");
+		Do ("tap Apri AR Button");
+		Do ("track ImageTarget 1");
+		Do ("click 540 960");
+		Do ("tap Scatta Button");
+	}
+
 	public static GameObject Find (string name)
 	{
 		GameObject go = Actions.Find (name);
