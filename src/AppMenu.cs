@@ -116,6 +116,11 @@ public class AppMenu : MonoBehaviour
 			}
 		};
 		panRecognizer.gestureCompleteEvent += ( TKPanRecognizer r ) => {
+			// A drag that never passed the threshold is forgotten, so separate short drags do not
+			// add up to a pan.
+			if (!_isPanStarted) {
+				_panMovement = 0f;
+			}
 			// Completion is ignored unless a drag passed the start threshold, so a short touch
 			// leaves scrolling and menu state untouched.
 			if (!_isPanStarted || DataModel.IS_OPEN_ANIMATION_IN_PROGRESS || !DataModel.INTRO_ENDED || !_isMenuPresent || IsScrollableSectionsScrolling()) {

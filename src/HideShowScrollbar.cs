@@ -68,6 +68,8 @@ public class HideShowScrollbar : MonoBehaviour
 
 	public void ForceHide() {
 		iTween.Stop (gameObject);
+		// The stopped fade never completes, so its flag is cleared here.
+		_animationStarted = false;
 		FadeAnimation (0);
 	}
 }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
+[ExecuteInEditMode]
 public class LocalizedButton : MonoBehaviour
 {
 	public string label = "Button";

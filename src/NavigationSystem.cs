@@ -1797,7 +1797,7 @@ public class NavigationSystem : MonoBehaviour
 
 		if (detailPremiSection != null)
 		{
-			ScrollRect scrollRect = detailPremiSection.GetComponent<ScrollRect>();
+			ScrollRect scrollRect = detailPremiSection.transform.Find("ScrollRect").gameObject.GetComponent<ScrollRect>();
 			if (scrollRect != null)
 			{
 				if (!value)

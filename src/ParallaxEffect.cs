@@ -16,7 +16,11 @@ public class ParallaxEffect : MonoBehaviour {
 	private bool _firstOnScrollCalled = true;
 
 	void Start () {	
+		// OnEnable ran before Init found the manager, so listening starts again once it is known
+		// (removed first, so a cell that already listens does not listen twice).
+		OnDisable ();
 		Init ();
+		OnEnable ();
 	}
 
 	public void Init() {

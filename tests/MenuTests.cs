@@ -137,6 +137,13 @@ public class MenuTests
 			AssertMenu (open);
 			Assert.True (home.enabled);
 		}
+		// Separate short drags, each under the start threshold, never add up to a pan.
+		for (int i = 0; i < 2; i++) {
+			Hold (100, 130);
+			Assert.True (home.enabled);
+			Assert.Equal (-325f, MenuX (), 1);
+			Release (130);
+		}
 	}
 
 	/// <summary>Shopping, Facebook and Instagram open their URLs; Copyright and Informazioni open their sections.</summary>

@@ -52,6 +52,11 @@ public class SectionTests
 		EngineHost.Run (0.3f);
 		Assert.Equal (56f, PhotoY (2));
 		Assert.True (HandleAlpha () > 0.5f);
+		Find ("List ScrollRect/Scrollbar").GetComponent<HideShowScrollbar> ().ForceHide ();
+		Assert.Equal (0f, HandleAlpha ());
+		Find ("List ScrollRect").GetComponent<ScrollRect> ().Drag (new Vector2 (0, -100));
+		EngineHost.Run (0.3f);
+		Assert.True (HandleAlpha () > 0.5f);
 		EngineHost.Run (1.5f);
 		Assert.Equal (0f, HandleAlpha ());
 	}
