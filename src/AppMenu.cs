@@ -21,13 +21,12 @@ public class AppMenu : MonoBehaviour
 	/// </summary>
 	private const float ANGLE_HORIZONTAL_OFFSET = 30f;
 	/// <summary>
-	/// Pixels of accumulated horizontal pan before a drag takes over; also reused as the 50%
-	/// threshold on release.
+	/// Pixels of accumulated horizontal pan before a drag takes over.
 	/// </summary>
 	private const float PAN_START_OFFSET = 50f;
 
 	private bool _isOpened = false;
-	private AppMenu.OpenCloseMethod _openCloseMethod = AppMenu.OpenCloseMethod.AUTO;
+	private OpenCloseMethod _openCloseMethod = OpenCloseMethod.AUTO;
 
 	private bool _isPanStarted = false;
 	private float _panMovement;
@@ -62,15 +61,15 @@ public class AppMenu : MonoBehaviour
 			}
 
 			// x >= 0 && x <= 30 || x >= 330 && x <= 360
-			if ( r.swipeAngle >= 0f && r.swipeAngle <= ANGLE_HORIZONTAL_OFFSET || r.swipeAngle >= MAX_MENU_OPEN_X_OFFSET && r.swipeAngle <= 360f) {
+			if ( r.swipeAngle >= 0f && r.swipeAngle <= ANGLE_HORIZONTAL_OFFSET || r.swipeAngle >= 360f - ANGLE_HORIZONTAL_OFFSET && r.swipeAngle <= 360f) {
 				if (!_isOpened) {
 					InterruptPanGesture ();
-					SetOpenCloseMenu (AppMenu.OpenCloseMethod.FORCE_OPEN);
+					SetOpenCloseMenu (OpenCloseMethod.FORCE_OPEN);
 				}
 			} else if ( r.swipeAngle >= 150f && r.swipeAngle <= 210f) {
 				if (_isOpened) {
 					InterruptPanGesture ();
-					SetOpenCloseMenu (AppMenu.OpenCloseMethod.FORCE_CLOSE);
+					SetOpenCloseMenu (OpenCloseMethod.FORCE_CLOSE);
 				}
 			}
 		};
@@ -111,8 +110,8 @@ public class AppMenu : MonoBehaviour
 
 				// Converts x to an open percentage, e.g. x = -160 gives (-160 + 325) * 100 / 330 =
 				// 50.
-				float tempet = (newX - MENU_CLOSED_X) * 100 / MAX_MENU_OPEN_X_OFFSET;
-				OpenMenuAnimation (Mathf.Abs (tempet));
+				float openPercentage = (newX - MENU_CLOSED_X) * 100 / MAX_MENU_OPEN_X_OFFSET;
+				OpenMenuAnimation (Mathf.Abs (openPercentage));
 			}
 		};
 		panRecognizer.gestureCompleteEvent += ( TKPanRecognizer r ) => {
@@ -135,10 +134,10 @@ public class AppMenu : MonoBehaviour
 				float currentOpenPercentage = GetCurrentMenuOpenPercentage();
 
 				// On release the menu snaps open if more than 50% open, otherwise it snaps closed.
-				if (currentOpenPercentage > PAN_START_OFFSET) {
-					SetOpenCloseMenu (AppMenu.OpenCloseMethod.FORCE_OPEN);
+				if (currentOpenPercentage > 50f) {
+					SetOpenCloseMenu (OpenCloseMethod.FORCE_OPEN);
 				} else {
-					SetOpenCloseMenu (AppMenu.OpenCloseMethod.FORCE_CLOSE);
+					SetOpenCloseMenu (OpenCloseMethod.FORCE_CLOSE);
 				}
 			}
 		};
@@ -254,11 +253,11 @@ public class AppMenu : MonoBehaviour
 	/// lock is released.
 	/// </summary>
 	public void OpenMenuAnimationComplete() {
-		if (_openCloseMethod == AppMenu.OpenCloseMethod.AUTO) {
+		if (_openCloseMethod == OpenCloseMethod.AUTO) {
 			_isOpened = !_isOpened;
-		} else if (_openCloseMethod == AppMenu.OpenCloseMethod.FORCE_CLOSE) {
+		} else if (_openCloseMethod == OpenCloseMethod.FORCE_CLOSE) {
 			_isOpened = false;
-		} else if (_openCloseMethod == AppMenu.OpenCloseMethod.FORCE_OPEN) {
+		} else if (_openCloseMethod == OpenCloseMethod.FORCE_OPEN) {
 			_isOpened = true;
 		}
 
@@ -273,13 +272,13 @@ public class AppMenu : MonoBehaviour
 			}
 		}
 
-		_openCloseMethod = AppMenu.OpenCloseMethod.AUTO;
+		_openCloseMethod = OpenCloseMethod.AUTO;
 		DataModel.IS_OPEN_ANIMATION_IN_PROGRESS = false;
 	}
 
 	public void ToggleOpenCloseMenu() {
 		if (mainView != null && !DataModel.IS_OPEN_ANIMATION_IN_PROGRESS && !_isPanStarted && DataModel.INTRO_ENDED && _isMenuPresent) {
-			SetOpenCloseMenu (AppMenu.OpenCloseMethod.AUTO);
+			SetOpenCloseMenu (OpenCloseMethod.AUTO);
 		}
 	}
 
@@ -287,22 +286,22 @@ public class AppMenu : MonoBehaviour
 	/// Only one tween runs at a time; the shared flag is set here and cleared only in
 	/// OpenMenuAnimationComplete.
 	/// </summary>
-	private void SetOpenCloseMenu(AppMenu.OpenCloseMethod openClose = AppMenu.OpenCloseMethod.AUTO) {
+	private void SetOpenCloseMenu(OpenCloseMethod openClose = OpenCloseMethod.AUTO) {
 		if (DataModel.IS_OPEN_ANIMATION_IN_PROGRESS) {
 			return;
 		}
 
-		float current_x = GetCurrentMenuOpenPercentage();
+		float currentOpenPercentage = GetCurrentMenuOpenPercentage();
 
-		float endX = 0f;
-		if (openClose == AppMenu.OpenCloseMethod.AUTO) {
+		float endOpenPercentage = 0f;
+		if (openClose == OpenCloseMethod.AUTO) {
 			if (!_isOpened) {
-				endX = 100f;
+				endOpenPercentage = 100f;
 			}
-		} else if (openClose == AppMenu.OpenCloseMethod.FORCE_CLOSE) {
-			endX = 0f;
-		} else if (openClose == AppMenu.OpenCloseMethod.FORCE_OPEN) {
-			endX = 100f;
+		} else if (openClose == OpenCloseMethod.FORCE_CLOSE) {
+			endOpenPercentage = 0f;
+		} else if (openClose == OpenCloseMethod.FORCE_OPEN) {
+			endOpenPercentage = 100f;
 		}
 
 		_openCloseMethod = openClose;
@@ -310,7 +309,7 @@ public class AppMenu : MonoBehaviour
 		// Tweens the open percentage from the current position, so a partially dragged menu
 		// continues smoothly.
 		iTween.ValueTo (gameObject, iTween.Hash (
-			"from", current_x, "to", endX, "time", 0.3f, "easetype", "easeoutquad", "onupdate", "OpenMenuAnimation", "oncomplete", "OpenMenuAnimationComplete"
+			"from", currentOpenPercentage, "to", endOpenPercentage, "time", 0.3f, "easetype", "easeoutquad", "onupdate", "OpenMenuAnimation", "oncomplete", "OpenMenuAnimationComplete"
 		));
 	}
 
@@ -319,7 +318,7 @@ public class AppMenu : MonoBehaviour
 			return;
 		}
 
-		SetOpenCloseMenu (AppMenu.OpenCloseMethod.FORCE_CLOSE);
+		SetOpenCloseMenu (OpenCloseMethod.FORCE_CLOSE);
 	}
 
 	public bool IsOpen() {
