@@ -334,7 +334,7 @@ public class PugliaMiniaturaSystem : MonoBehaviour {
     /// every check passes.
     /// </summary>
     public void OnAgreeRegistration() {
-        bool errorCheck = false;
+        bool fieldsValid = false;
         string nome = string.Empty;
         string cognome = string.Empty;
         string capNazione = string.Empty;
@@ -455,12 +455,12 @@ public class PugliaMiniaturaSystem : MonoBehaviour {
                         }
                     }
                 }
-                errorCheck = true;
+                fieldsValid = true;
             }
         }
-        // errorCheck is true only when every check above has passed, despite its name. The values
-        // are saved to PlayerPrefs and to DataModel before moving on.
-        if (errorCheck) {
+        // fieldsValid is true only when every check above has passed. The values are saved to
+        // PlayerPrefs and to DataModel before moving on.
+        if (fieldsValid) {
             PlayerPrefs.SetString(DataModel.LOCAL_KEY_NOME, nome);
             DataModel.USER_NOME = nome;
             PlayerPrefs.SetString(DataModel.LOCAL_KEY_COGNOME, cognome);
@@ -485,16 +485,16 @@ public class PugliaMiniaturaSystem : MonoBehaviour {
         if (alert != null) {
             GameObject goTitle = alert.transform.Find("Panel").Find("Title").gameObject;
             if (goTitle != null) {
-                Text title1 = goTitle.GetComponent<Text>();
-                if (title1 != null) {
-                    title1.text = title;
+                Text txtTitle = goTitle.GetComponent<Text>();
+                if (txtTitle != null) {
+                    txtTitle.text = title;
                 }
             }
             GameObject goMessage = alert.transform.Find("Panel").Find("Message").gameObject;
             if (goMessage != null) {
-                Text message1 = goMessage.GetComponent<Text>();
-                if (message1 != null) {
-                    message1.text = message;
+                Text txtMessage = goMessage.GetComponent<Text>();
+                if (txtMessage != null) {
+                    txtMessage.text = message;
                 }
             }
             alert.SetActive(true);
@@ -737,17 +737,16 @@ public class PugliaMiniaturaSystem : MonoBehaviour {
         if (concorsoPage1 != null && concorsoPage2 != null) {
             RectTransform rt = concorsoPage1.GetComponent<RectTransform>();
             if (rt != null) {
-                float arg = value;
-                Utility.SetLeft(rt, arg);
-                Utility.SetRight(rt, -arg);
+                Utility.SetLeft(rt, value);
+                Utility.SetRight(rt, -value);
             }
             if (concorsoPage2 != null && concorsoPage2.activeSelf) {
-                RectTransform rt1 = concorsoPage2.GetComponent<RectTransform>();
-                if (rt1 != null) {
+                RectTransform rtPage2 = concorsoPage2.GetComponent<RectTransform>();
+                if (rtPage2 != null) {
                     // Page 2 alpha is |value/W|, which goes from 1 to 0 while page 1 comes in.
-                    float arg1 = (value + _viewportWidth) * 0.8f;
-                    Utility.SetLeft(rt1, arg1);
-                    Utility.SetRight(rt1, -arg1);
+                    float newValue = (value + _viewportWidth) * 0.8f;
+                    Utility.SetLeft(rtPage2, newValue);
+                    Utility.SetRight(rtPage2, -newValue);
                     concorsoPage2.GetComponent<CanvasGroup>().alpha = Mathf.Abs(value / _viewportWidth);
                 }
             }
@@ -901,16 +900,16 @@ public class PugliaMiniaturaSystem : MonoBehaviour {
         if (concorsoPage2 != null && concorsoPage3 != null) {
             RectTransform rt = concorsoPage2.GetComponent<RectTransform>();
             if (rt != null) {
-                float arg = value * 0.8f;
-                Utility.SetLeft(rt, arg);
-                Utility.SetRight(rt, -arg);
+                float newValue = value * 0.8f;
+                Utility.SetLeft(rt, newValue);
+                Utility.SetRight(rt, -newValue);
                 concorsoPage2.GetComponent<CanvasGroup>().alpha = 1 - Mathf.Abs(value / _viewportWidth);
             }
-            RectTransform rt1 = concorsoPage3.GetComponent<RectTransform>();
-            if (rt1 != null) {
-                float arg1 = value + _viewportWidth;
-                Utility.SetLeft(rt1, arg1);
-                Utility.SetRight(rt1, -arg1);
+            RectTransform rtPage3 = concorsoPage3.GetComponent<RectTransform>();
+            if (rtPage3 != null) {
+                float newValue = value + _viewportWidth;
+                Utility.SetLeft(rtPage3, newValue);
+                Utility.SetRight(rtPage3, -newValue);
             }
         }
     }
@@ -989,16 +988,16 @@ public class PugliaMiniaturaSystem : MonoBehaviour {
         if (concorsoPage3 != null && concorsoPage4 != null) {
             RectTransform rt = concorsoPage3.GetComponent<RectTransform>();
             if (rt != null) {
-                float arg = value * 0.8f;
-                Utility.SetLeft(rt, arg);
-                Utility.SetRight(rt, -arg);
+                float newValue = value * 0.8f;
+                Utility.SetLeft(rt, newValue);
+                Utility.SetRight(rt, -newValue);
                 concorsoPage3.GetComponent<CanvasGroup>().alpha = 1 - Mathf.Abs(value / _viewportWidth);
             }
-            RectTransform rt1 = concorsoPage4.GetComponent<RectTransform>();
-            if (rt1 != null) {
-                float arg1 = value + _viewportWidth;
-                Utility.SetLeft(rt1, arg1);
-                Utility.SetRight(rt1, -arg1);
+            RectTransform rtPage4 = concorsoPage4.GetComponent<RectTransform>();
+            if (rtPage4 != null) {
+                float newValue = value + _viewportWidth;
+                Utility.SetLeft(rtPage4, newValue);
+                Utility.SetRight(rtPage4, -newValue);
             }
         }
     }
@@ -1020,16 +1019,16 @@ public class PugliaMiniaturaSystem : MonoBehaviour {
         if (concorsoPage2 != null && concorsoPage4 != null) {
             RectTransform rt = concorsoPage2.GetComponent<RectTransform>();
             if (rt != null) {
-                float arg = value * 0.8f;
-                Utility.SetLeft(rt, arg);
-                Utility.SetRight(rt, -arg);
+                float newValue = value * 0.8f;
+                Utility.SetLeft(rt, newValue);
+                Utility.SetRight(rt, -newValue);
                 concorsoPage2.GetComponent<CanvasGroup>().alpha = 1 - Mathf.Abs(value / _viewportWidth);
             }
-            RectTransform rt1 = concorsoPage4.GetComponent<RectTransform>();
-            if (rt1 != null) {
-                float arg1 = value + _viewportWidth;
-                Utility.SetLeft(rt1, arg1);
-                Utility.SetRight(rt1, -arg1);
+            RectTransform rtPage4 = concorsoPage4.GetComponent<RectTransform>();
+            if (rtPage4 != null) {
+                float newValue = value + _viewportWidth;
+                Utility.SetLeft(rtPage4, newValue);
+                Utility.SetRight(rtPage4, -newValue);
             }
         }
     }
