@@ -525,7 +525,7 @@ public class NavigationSystem : MonoBehaviour
 								vo.premio = p;
 							}
 
-							string dtVittoria = (string)p["data_vittoria"];
+							string dtVittoria = p["data_vittoria"];
 							DateTime dtV = DateTime.Parse(dtVittoria, ci);
 
 							GameObject goTextDate = goPremio.transform.Find("Text").gameObject;
@@ -548,7 +548,7 @@ public class NavigationSystem : MonoBehaviour
 							{
 								imgPrize.sprite = null;
 							}
-							string dtRiscossione = (string)p["data_riscossione"];
+							string dtRiscossione = p["data_riscossione"];
 							// A prize counts as collected when "data_riscossione" is non-empty and
 							// not the literal text "null". The server may send either form.
 							if (dtRiscossione != null && dtRiscossione.Trim() != string.Empty && dtRiscossione.Trim().ToLower() != "null")
@@ -557,7 +557,7 @@ public class NavigationSystem : MonoBehaviour
 							}
 							else
 							{
-								string dtScadenzaVittoria = (string)p["data_scadenza"];
+								string dtScadenzaVittoria = p["data_scadenza"];
 								DateTime dtScad = DateTime.Parse(dtScadenzaVittoria, ci);
 								TimeSpan diff = DateTime.Now - dtScad;
 								double days = diff.TotalDays;
@@ -826,7 +826,7 @@ public class NavigationSystem : MonoBehaviour
 			if (txt != null)
 			{
 				CultureInfo ci = new CultureInfo("it-IT");
-				string dtScad = (string)item["data_scadenza"];
+				string dtScad = item["data_scadenza"];
 				DateTime dt = DateTime.Parse(dtScad, ci);
 				string strDate = dt.ToString(LanguageManager.Instance.CurrentlyLoadedCulture.languageCode == "it" ? "dd/MM/yyyy" : "yyyy-MM-dd", ci);
 				txt.text = LanguageManager.Instance.GetTextValue("VALIDO_FINO_AL") + " " + strDate;
@@ -863,7 +863,7 @@ public class NavigationSystem : MonoBehaviour
 				Text txt = goTxtCode.GetComponent<Text>();
 				if (txt != null)
 				{
-					txt.text = (string)item["codice"];
+					txt.text = item["codice"];
 				}
 			}
 
@@ -890,7 +890,7 @@ public class NavigationSystem : MonoBehaviour
 				Text txtMarker = goMarker.GetComponent<Text>();
 				if(txtMarker != null)
 				{
-					string strDtRiscossione = (string)item["data_riscossione"];
+					string strDtRiscossione = item["data_riscossione"];
 					if (strDtRiscossione != null && strDtRiscossione.Trim() != string.Empty && strDtRiscossione.Trim().ToLower() != "null")
 					{
 						showMarker = true;
@@ -906,7 +906,7 @@ public class NavigationSystem : MonoBehaviour
 					}
 					else
 					{
-						string strDtScad = (string)item["data_scadenza"];
+						string strDtScad = item["data_scadenza"];
 						CultureInfo ci = new CultureInfo("it-IT");
 						DateTime dtScad = DateTime.Parse(strDtScad, ci);
 						TimeSpan diff = DateTime.Now - dtScad;
@@ -1043,8 +1043,8 @@ public class NavigationSystem : MonoBehaviour
 									PhotoBox photoVO = photoBox.GetComponent<PhotoBox>();
 									if(photoVO != null)
 									{
-										photoVO.title = (string)item["title_" + lang];
-										photoVO.caption = (string)item["caption_" + lang];
+										photoVO.title = item["title_" + lang];
+										photoVO.caption = item["caption_" + lang];
 
 										if(item["shadow_color"] != null && ((string)item["shadow_color"]).Trim() != string.Empty)
 										{
@@ -1056,7 +1056,7 @@ public class NavigationSystem : MonoBehaviour
 
 										if (item["photo_preview"] != null && ((string)item["photo_preview"]).Trim() != string.Empty)
 										{
-											photoVO.SetPhoto((string)item["photo_preview"]);
+											photoVO.SetPhoto(item["photo_preview"]);
 										}
 										else
 										{
@@ -1075,7 +1075,7 @@ public class NavigationSystem : MonoBehaviour
 												Image imgDecoro = goDecoro.GetComponent<Image>();
 												if(imgDecoro != null)
 												{
-													string strImg = (string)decoroNode["image"];
+													string strImg = decoroNode["image"];
 													Sprite sprt = Resources.Load(strImg, typeof(Sprite)) as Sprite;
 													if (sprt != null)
 													{
@@ -1173,7 +1173,7 @@ public class NavigationSystem : MonoBehaviour
 							Utility.RemoveAllChildren(goContentPhotoGallery.transform);
 							Utility.SetLeft(goContentPhotoGallery.GetComponent<RectTransform>(), 0);
 
-							if (item["photo_gallery"] != null && (item["photo_gallery"].AsArray as JSONArray).Count > 0)
+							if (item["photo_gallery"] != null && item["photo_gallery"].AsArray.Count > 0)
 							{
 								bool loadedPhotoGallery = false;
 								string photoGalleryPath = string.Empty;
@@ -1182,7 +1182,7 @@ public class NavigationSystem : MonoBehaviour
 								// can be concatenated directly.
 								if (item["photo_galley_path"] != null)
 								{
-									photoGalleryPath = (string)item["photo_galley_path"];
+									photoGalleryPath = item["photo_galley_path"];
 								}
 								if (photoGalleryPath.Trim() != string.Empty && photoGalleryPath.Trim().Substring(photoGalleryPath.Trim().Length - 1, 1) != "/")
 								{
@@ -1195,7 +1195,7 @@ public class NavigationSystem : MonoBehaviour
 									Utility.RemoveAllChildren(goBulletsGalleryPhoto.transform);
 								}
 
-								int countElementi = (item["photo_gallery"].AsArray as JSONArray).Count;
+								int countElementi = item["photo_gallery"].AsArray.Count;
 								for (int i = 0; i < countElementi; i++)
 								{
 									if (photoImagePrefab != null)
@@ -1212,7 +1212,7 @@ public class NavigationSystem : MonoBehaviour
 												// Photos are Resources paths relative to
 												// photoGalleryPath. A missing sprite leaves that
 												// page with the prefab image.
-												Sprite sprite = Resources.Load(photoGalleryPath + (string)(item["photo_gallery"].AsArray as JSONArray)[i], typeof(Sprite)) as Sprite;
+												Sprite sprite = Resources.Load(photoGalleryPath + (string)item["photo_gallery"].AsArray[i], typeof(Sprite)) as Sprite;
 												if (sprite != null)
 												{
 													imgPhotoImage.sprite = sprite;
@@ -1303,7 +1303,7 @@ public class NavigationSystem : MonoBehaviour
 							JSONNode descrNode = item["description_" + LanguageManager.Instance.CurrentlyLoadedCulture.languageCode];
 							if (descrNode != null && ((string)descrNode).Trim() != string.Empty)
 							{
-								twe.text = (string)descrNode;
+								twe.text = descrNode;
 							}
 							else
 							{
@@ -1335,7 +1335,7 @@ public class NavigationSystem : MonoBehaviour
 					_titleToBack = _sectionTitleText.text;
 				}
 			}
-			_titleOnGoing = (string)item["title_" + LanguageManager.Instance.CurrentlyLoadedCulture.languageCode];
+			_titleOnGoing = item["title_" + LanguageManager.Instance.CurrentlyLoadedCulture.languageCode];
 
 			// If the itinerary was opened from home, back returns to home; otherwise back returns
 			// to the list section.
@@ -1640,9 +1640,9 @@ public class NavigationSystem : MonoBehaviour
 
 		if (logoValneto != null && logoValneto.gameObject.activeSelf)
 		{
-			Vector2 posLogoMong = logoValneto.anchoredPosition;
-			posLogoMong.x = value * 2.0f;
-			logoValneto.anchoredPosition = posLogoMong;
+			Vector2 posLogoValneto = logoValneto.anchoredPosition;
+			posLogoValneto.x = value * 2.0f;
+			logoValneto.anchoredPosition = posLogoValneto;
 
 			if (_logoValnetoImage == null)
 			{
@@ -1955,9 +1955,8 @@ public class NavigationSystem : MonoBehaviour
 			RectTransform rectHome = homeSection.transform.parent.GetComponent<RectTransform>();
 			if (rectHome != null)
 			{
-				float newValue = value;
-				Utility.SetLeft(rectHome, newValue);
-				Utility.SetRight(rectHome, -newValue);
+				Utility.SetLeft(rectHome, value);
+				Utility.SetRight(rectHome, -value);
 			}
 		}
 
@@ -2090,9 +2089,8 @@ public class NavigationSystem : MonoBehaviour
 			RectTransform rectDynamicSection = dynamicSection.transform.parent.GetComponent<RectTransform>();
 			if (rectDynamicSection != null)
 			{
-				float newValue = value;
-				Utility.SetLeft(rectDynamicSection, newValue);
-				Utility.SetRight(rectDynamicSection, -newValue);
+				Utility.SetLeft(rectDynamicSection, value);
+				Utility.SetRight(rectDynamicSection, -value);
 			}
 
 			if (detailItinerarioSection != null && detailItinerarioSection.gameObject.activeSelf)
@@ -2669,8 +2667,8 @@ public class NavigationSystem : MonoBehaviour
 					if(goPhotoBox != null)
 					{
 						PhotoBox pb = goPhotoBox.GetComponent<PhotoBox>();
-						pb.title = (string)item["title_" + lang];
-						pb.caption = (string)item["caption_" + lang];
+						pb.title = item["title_" + lang];
+						pb.caption = item["caption_" + lang];
 
 						if (item["shadow_color"] != null && ((string)item["shadow_color"]).Trim() != string.Empty)
 						{
@@ -2679,7 +2677,7 @@ public class NavigationSystem : MonoBehaviour
 
 						if (item["photo_preview"] != null && ((string)item["photo_preview"]).Trim() != string.Empty)
 						{
-							pb.SetPhoto((string)item["photo_preview"]);
+							pb.SetPhoto(item["photo_preview"]);
 						}
 						else
 						{
@@ -2695,7 +2693,7 @@ public class NavigationSystem : MonoBehaviour
 								Image imgDecoro = goDecoro.GetComponent<Image>();
 								if (imgDecoro != null)
 								{
-									string strImg = (string)decoroNode["image"];
+									string strImg = decoroNode["image"];
 									Sprite sprt = Resources.Load(strImg, typeof(Sprite)) as Sprite;
 									if (sprt != null)
 									{
@@ -2733,7 +2731,7 @@ public class NavigationSystem : MonoBehaviour
 								btnFacebook.onClick.RemoveAllListeners();
 
 								btnFacebook.onClick.AddListener(() => {
-									Application.OpenURL((string)item["social"]["facebook"]);
+									Application.OpenURL(item["social"]["facebook"]);
 								});
 
 								showSocialBar = true;
@@ -2756,7 +2754,7 @@ public class NavigationSystem : MonoBehaviour
 								btnTwitter.onClick.RemoveAllListeners();
 
 								btnTwitter.onClick.AddListener(() => {
-									Application.OpenURL((string)item["social"]["twitter"]);
+									Application.OpenURL(item["social"]["twitter"]);
 								});
 	
 								showSocialBar = true;
@@ -2779,7 +2777,7 @@ public class NavigationSystem : MonoBehaviour
 								btnInstagram.onClick.RemoveAllListeners();
 
 								btnInstagram.onClick.AddListener(() => {
-									Application.OpenURL((string)item["social"]["instagram"]);
+									Application.OpenURL(item["social"]["instagram"]);
 								});
 	
 								showSocialBar = true;
@@ -2802,7 +2800,7 @@ public class NavigationSystem : MonoBehaviour
 								btnYoutube.onClick.RemoveAllListeners();
 
 								btnYoutube.onClick.AddListener(() => {
-									Application.OpenURL((string)item["social"]["youtube"]);
+									Application.OpenURL(item["social"]["youtube"]);
 								});
 
 								showSocialBar = true;
@@ -2825,7 +2823,7 @@ public class NavigationSystem : MonoBehaviour
 							Text txtAddress = goAddressElement.transform.Find("Text").GetComponent<Text>();
 							if (txtAddress != null)
 							{
-								txtAddress.text = (string)item["address_" + lang];
+								txtAddress.text = item["address_" + lang];
 								goAddressElement.SetActive(true);
 							}
 						}
@@ -2844,10 +2842,10 @@ public class NavigationSystem : MonoBehaviour
 					{
 						if (item["phone_" + lang] != null && ((string)item["phone_" + lang]).Trim() != string.Empty)
 						{
-							Text goPhoneElementText = goPhoneElement.transform.Find("Text").GetComponent<Text>();
-							if (goPhoneElementText != null)
+							Text txtPhone = goPhoneElement.transform.Find("Text").GetComponent<Text>();
+							if (txtPhone != null)
 							{
-								goPhoneElementText.text = (string)item["phone_" + lang];
+								txtPhone.text = item["phone_" + lang];
 
 								HorizontalLayoutGroup phoneElementLayoutGroup = goPhoneElement.GetComponent<HorizontalLayoutGroup>();
 								if (phoneElementLayoutGroup != null)
@@ -2873,10 +2871,10 @@ public class NavigationSystem : MonoBehaviour
 					{
 						if (item["fax_" + lang] != null && ((string)item["fax_" + lang]).Trim() != string.Empty)
 						{
-							Text goFaxElementText = goFaxElement.transform.Find("Text").GetComponent<Text>();
-							if (goFaxElementText != null)
+							Text txtFax = goFaxElement.transform.Find("Text").GetComponent<Text>();
+							if (txtFax != null)
 							{
-								goFaxElementText.text = (string)item["fax_" + lang];
+								txtFax.text = item["fax_" + lang];
 
 								HorizontalLayoutGroup faxElementLayoutGroup = goFaxElement.GetComponent<HorizontalLayoutGroup>();
 								if (faxElementLayoutGroup != null)
@@ -2907,7 +2905,7 @@ public class NavigationSystem : MonoBehaviour
 							Text txtEmail = goEmailElement.transform.Find("Text").GetComponent<Text>();
 							if (txtEmail != null)
 							{
-								txtEmail.text = (string)item["email_label_" + lang];
+								txtEmail.text = item["email_label_" + lang];
 
 								HorizontalLayoutGroup emailElementLayoutGroup = goEmailElement.GetComponent<HorizontalLayoutGroup>();
 								if (emailElementLayoutGroup != null)
@@ -2957,7 +2955,7 @@ public class NavigationSystem : MonoBehaviour
 							JSONNode descrNode = item["how_come_" + lang];
 							if (descrNode != null && ((string)descrNode).Trim() != string.Empty)
 							{
-								twe.text = (string)descrNode;
+								twe.text = descrNode;
 							}
 							else
 							{
@@ -2982,7 +2980,7 @@ public class NavigationSystem : MonoBehaviour
 							{
 								mapButton.onClick.RemoveAllListeners();
 								mapButton.onClick.AddListener(() => {
-									Application.OpenURL((string)item["url_map"]);
+									Application.OpenURL(item["url_map"]);
 								});
 							}
 
@@ -3014,7 +3012,7 @@ public class NavigationSystem : MonoBehaviour
 							{
 								webButton.onClick.RemoveAllListeners();
 								webButton.onClick.AddListener(() => {
-									Application.OpenURL((string)item["url"]);
+									Application.OpenURL(item["url"]);
 								});
 							}
 
@@ -3070,7 +3068,7 @@ public class NavigationSystem : MonoBehaviour
 					_titleToBack = _sectionTitleText.text;
 				}
 			}
-			_titleOnGoing = (string)item["title_" + LanguageManager.Instance.CurrentlyLoadedCulture.languageCode];
+			_titleOnGoing = item["title_" + LanguageManager.Instance.CurrentlyLoadedCulture.languageCode];
 
 			_sectionToBack = dynamicSection;
 
@@ -3166,14 +3164,14 @@ public class NavigationSystem : MonoBehaviour
 						loading.SetActive(true);
 					}
 
-					string id = (string)_currentPremio["id"];
+					string id = _currentPremio["id"];
 
 					for (int i = 0; i < arrPremi.Count; i++)
 					{
 						JSONNode premio = arrPremi[i];
 						if (premio != null)
 						{
-							string idPremio = (string)premio["id"];
+							string idPremio = premio["id"];
 							if (idPremio == id)
 							{
 								StartCoroutine(SendConfermaPremio(premio));
@@ -3200,7 +3198,7 @@ public class NavigationSystem : MonoBehaviour
 			Sprite sprtCanvas = Resources.Load("temp", typeof(Sprite)) as Sprite;
 			byte[] bytes = sprtCanvas.texture.EncodeToPNG();
 
-			string idPremio = (string)premio["id"];
+			string idPremio = premio["id"];
 
 			WWWForm form = new WWWForm();
 			// The id is parsed as an int, so a non-numeric id throws FormatException before the
@@ -3250,7 +3248,7 @@ public class NavigationSystem : MonoBehaviour
 						}
 						else
 						{
-							string status = (string)node["status"];
+							string status = node["status"];
 							if(status == null)
 							{
 								genericError = true;
@@ -3270,7 +3268,7 @@ public class NavigationSystem : MonoBehaviour
 									}
 									else
 									{
-										string vm = (string)vmList[0];
+										string vm = vmList[0];
 										if(vm == null || vm.Trim().ToUpper() == "ERRORE_RISCOSSIONE" || vm.Trim().ToUpper() == "PREMIO_NON_TROVATO" || vm.Trim().ToUpper() == "RISCOSSIONE_NON_CONSENTITA")
 										{
 											genericError = true;
@@ -3315,7 +3313,7 @@ public class NavigationSystem : MonoBehaviour
 													JSONNode localPremio = arrPremi[i];
 													if (localPremio != null)
 													{
-														string id = (string)localPremio["id"];
+														string id = localPremio["id"];
 														if (id == idPremio)
 														{
 															localPremio["data_riscossione"] = strDate;
@@ -3381,7 +3379,7 @@ public class NavigationSystem : MonoBehaviour
 												PremioVO item = t.GetComponent<PremioVO>();
 												if (item != null && item.premio != null)
 												{
-													string idP = (string)item.premio["id"];
+													string idP = item.premio["id"];
 													if(idP == idPremio)
 													{
 														item.premio["data_riscossione"] = strDate;

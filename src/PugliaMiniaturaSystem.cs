@@ -601,7 +601,7 @@ public class PugliaMiniaturaSystem : MonoBehaviour {
                         if (j == null) {
                             genericError = true;
                         } else {
-                            string status = (string)j["status"];
+                            string status = j["status"];
                             if (status == null) {
                                 genericError = true;
                             } else if (status.Trim().ToUpper() == "FAILED") {
@@ -609,7 +609,7 @@ public class PugliaMiniaturaSystem : MonoBehaviour {
                                 if (msgs == null || msgs.Count == 0) {
                                     genericError = true;
                                 } else {
-                                    string msg = (string)msgs[0];
+                                    string msg = msgs[0];
                                     if (msg == null || msg.Trim().ToUpper() == "GIOCATA_NON_CONSENTITA" || msg.Trim().ToUpper() == "ERRORE_GIOCATA" || msg.Trim().ToUpper() == "ERRORE_UPLOAD_FILE" || msg.Trim().ToUpper() == "CONCORSO_NON_INZIATO") {
                                         genericError = true;
                                     } else if (msg != null && msg.Trim().ToUpper() == "GIOCATA_NON_VINCENTE") {
