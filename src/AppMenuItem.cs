@@ -17,17 +17,17 @@ public class AppMenuItem : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		GameObject IconGameObject = transform.Find ("Icon").gameObject;
-		if (IconGameObject != null) {
-			IconGameObject.SetActive (true);
+		GameObject iconGameObject = transform.Find ("Icon").gameObject;
+		if (iconGameObject != null) {
+			iconGameObject.SetActive (true);
 
 			if (icon != null) {
-				Image image = IconGameObject.GetComponent<Image> ();
+				Image image = iconGameObject.GetComponent<Image> ();
 				if (image != null) {
 					image.sprite = icon;
 				}
 			} else {
-				IconGameObject.SetActive (false);
+				iconGameObject.SetActive (false);
 			}
 		}
 
@@ -51,14 +51,14 @@ public class AppMenuItem : MonoBehaviour
 				}
 			}
 
-			if (IconGameObject != null) {
+			if (iconGameObject != null) {
 				RectTransform labelRectTransform = labelGameObject.GetComponent<RectTransform> ();
-				RectTransform iconRectTransform = IconGameObject.GetComponent<RectTransform> ();
+				RectTransform iconRectTransform = iconGameObject.GetComponent<RectTransform> ();
 
 				if (labelRectTransform != null && iconRectTransform != null) {
 					// Without an icon the label moves into the icon's left slot; with one it sits
 					// at the fixed 330 offset.
-					if (!IconGameObject.activeSelf) {
+					if (!iconGameObject.activeSelf) {
 						Utility.SetLeft (labelRectTransform, Utility.GetLeft (iconRectTransform));
 					} else {
 						Utility.SetLeft (labelRectTransform, labelXPositionWithIcon);

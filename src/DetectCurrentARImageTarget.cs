@@ -14,14 +14,14 @@ public class DetectCurrentARImageTarget : MonoBehaviour
 	public GameObject prefabMonumenti;
 	public GameObject lightMonumentiPiccoli;
 
-	private GameObject _realImageTarget;
+	private GameObject _monumentiInstance;
 
 	private Quaternion zeroAngle = Quaternion.Euler (Vector3.zero);
 
 	private class ImageTargetProperty
 	{
 		public GameObject imageTarget;
-		public MeshRenderer firstChildMeshRenderd;
+		public MeshRenderer firstChildMeshRenderer;
 
 		public Quaternion precRotation;
 		public float deltaRotation;
@@ -49,7 +49,7 @@ public class DetectCurrentARImageTarget : MonoBehaviour
 
 				Transform firstChild = imageTarget.transform.Find ("Cube");
 				if (firstChild != null) {
-					property.firstChildMeshRenderd = firstChild.GetComponent<MeshRenderer> ();
+					property.firstChildMeshRenderer = firstChild.GetComponent<MeshRenderer> ();
 				}
 
 				_imageTargetProperties.Add (property);
@@ -70,7 +70,7 @@ public class DetectCurrentARImageTarget : MonoBehaviour
 			foreach (ImageTargetProperty property in _imageTargetProperties) {
 				// A target counts as tracked only when active and its "Cube" renderer is enabled.
 				if (property.imageTarget.activeSelf) {
-					if (property.firstChildMeshRenderd != null && property.firstChildMeshRenderd.enabled) {
+					if (property.firstChildMeshRenderer != null && property.firstChildMeshRenderer.enabled) {
 						property.active = true;
 						property.deltaRotation = Quaternion.Angle (property.precRotation, property.imageTarget.transform.rotation);
 						property.precRotation = property.imageTarget.transform.rotation;
@@ -86,7 +86,7 @@ public class DetectCurrentARImageTarget : MonoBehaviour
 				}
 			}
 
-			bool realImageTargetShown = false;
+			bool monumentiShown = false;
 
 			ImageTargetProperty imageTargetActive = null;
 			float dist = float.MaxValue;
@@ -107,12 +107,12 @@ public class DetectCurrentARImageTarget : MonoBehaviour
 
 					// The prefab is rebuilt when the nearest target changes, so it is always
 					// parented to the current one.
-					if (_realImageTarget != null && _realImageTarget.transform.parent.gameObject != imageTargetActive.imageTarget) {
-						Destroy (_realImageTarget);
-						_realImageTarget = null;
+					if (_monumentiInstance != null && _monumentiInstance.transform.parent.gameObject != imageTargetActive.imageTarget) {
+						Destroy (_monumentiInstance);
+						_monumentiInstance = null;
 					}
 
-					if (_realImageTarget == null) {
+					if (_monumentiInstance == null) {
 						GameObject go = Instantiate (prefabMonumenti, Vector3.zero, zeroAngle) as GameObject;
 						go.transform.parent = imageTargetActive.imageTarget.transform;
 						go.transform.localPosition = Vector3.zero;
@@ -125,7 +125,7 @@ public class DetectCurrentARImageTarget : MonoBehaviour
 						v1.z = (-imageTargetActive.offsetFromRealImageTarget.z) / imageTargetActive.imageTarget.transform.localScale.z;
 						go.transform.localPosition = v1;
 
-						_realImageTarget = go;
+						_monumentiInstance = go;
 
 						// Static references are refreshed on every rebuild and point into this
 						// instance.
@@ -185,16 +185,16 @@ public class DetectCurrentARImageTarget : MonoBehaviour
 						}
 					}
 
-					realImageTargetShown = true;
+					monumentiShown = true;
 				} else {
-					realImageTargetShown = false;
+					monumentiShown = false;
 				}
 			}
 
 			// Content is destroyed as soon as no target is tracked.
-			if (!realImageTargetShown && _realImageTarget != null) {
-				Destroy (_realImageTarget);
-				_realImageTarget = null;
+			if (!monumentiShown && _monumentiInstance != null) {
+				Destroy (_monumentiInstance);
+				_monumentiInstance = null;
 			}
 		}
 	}

@@ -20,10 +20,10 @@ public class PhotoBox : MonoBehaviour {
 		//Photo
 		GameObject photoItem = this.transform.Find ("Photo").gameObject;
 		if (photoItem != null) {
-			Image image_ = photoItem.GetComponent<Image>();
+			Image photoImage = photoItem.GetComponent<Image>();
 			
-			if(image_ != null) {
-				image_.sprite = this.image;
+			if(photoImage != null) {
+				photoImage.sprite = this.image;
 			}
 		}
 
