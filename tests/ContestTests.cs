@@ -83,7 +83,7 @@ public class ContestTests
 		}
 	}
 
-	/// <summary>Job 8: the contest reopens on its rules page, the notice depends on the platform, the rules on the language.</summary>
+	/// <summary>The contest reopens on its rules page, the notice depends on the platform, the rules on the language.</summary>
 	[Fact]
 	public void RulesPageReopensOnPageOneAndOpensTheRulesOfTheLanguage ()
 	{
@@ -105,7 +105,7 @@ public class ContestTests
 		Assert.Equal (DataModel.URL_REGOLAMENTO_IT, EngineHost.LastOpenedUrl);
 	}
 
-	/// <summary>Job 9: AR view opens, hotspots follow the monuments, a tapped monument shows alone, back and exit.</summary>
+	/// <summary>AR view opens, hotspots follow the monuments, a tapped monument shows alone, back and exit.</summary>
 	[Fact]
 	public void ArViewShowsTheTappedMonumentAloneThenGoesBackAndExits ()
 	{
@@ -165,7 +165,7 @@ public class ContestTests
 		Assert.True (Shown ("ImageTarget 3/Monumenti(Clone)"));
 	}
 
-	/// <summary>Job 10: the photo is saved and shown with a fading caption, play stays hidden; shoot again (targets lost, found again); back to page 1.</summary>
+	/// <summary>The photo is saved and shown with a fading caption, play stays hidden; shoot again (targets lost, found again); back to page 1.</summary>
 	[Fact]
 	public void PhotoIsSavedAndShownWhileTheEndedContestHidesPlay ()
 	{
@@ -200,7 +200,7 @@ public class ContestTests
 		Assert.Null (photo.sprite);
 	}
 
-	/// <summary>Job 11: the form opens cleared each time, and valid details are saved before the centre choice.</summary>
+	/// <summary>The form opens cleared each time, and valid details are saved before the centre choice.</summary>
 	[Fact]
 	public void RegistrationFormOpensClearedAndSavesTheDetails ()
 	{
@@ -259,7 +259,7 @@ public class ContestTests
 		Assert.Equal ("", DataModel.USER_CELLULARE);
 	}
 
-	/// <summary>Job 12: a centre is required, a lost play shows the lose panel, home comes back, the next play skips the form.</summary>
+	/// <summary>A centre is required, a lost play shows the lose panel, home comes back, the next play skips the form.</summary>
 	[Fact]
 	public void LostPlayGoesBackHomeAndTheNextPlaySkipsTheForm ()
 	{
@@ -329,7 +329,7 @@ public class ContestTests
 		Assert.Equal (0, DataModel.GetIDCentroByName ("Milano"));
 	}
 
-	/// <summary>Job 16: alerts of both systems hide on OK; the follow-up runs once and not after a later alert.</summary>
+	/// <summary>Alerts of both systems hide on OK; the follow-up runs once and not after a later alert.</summary>
 	[Fact]
 	public void AlertsOfBothSystemsHideAndRunTheirFollowUpOnce ()
 	{
